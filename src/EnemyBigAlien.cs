@@ -1,4 +1,3 @@
-using EarthAssault.Scene;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Environment;

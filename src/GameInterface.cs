@@ -86,7 +86,7 @@ namespace EarthAssault
             _spriteScoreUI.Position = new Vector2(853 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY); ;
             // Font height scales 12 pixels per 960 of background width; a 1920-wide background
             // gives 24.
-            int fontHeight = (int)Math.Round((GameState.Instance.BgWidth * 12) / 960.0f, 0, MidpointRounding.AwayFromZero);
+            int fontHeight = (int)System.Math.Round((GameState.Instance.BgWidth * 12) / 960.0f, 0, MidpointRounding.AwayFromZero);
             GameEngine.Instance.Interface.AddChild(_spriteScoreUI);
 
 

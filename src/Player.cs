@@ -83,7 +83,7 @@ namespace EarthAssault
             // Speed scales with background width so the tank crosses the screen in the same time
             // at any resolution; at 960 wide it is 6 pixels per frame, and at 1920 wide,
             // 1920*6/960 = 12.
-            speed = (int)Math.Round (GameState.Instance.BgWidth * 6 / 960f, 0, MidpointRounding.AwayFromZero);
+            speed = (int)System.Math.Round (GameState.Instance.BgWidth * 6 / 960f, 0, MidpointRounding.AwayFromZero);
             IsActive = true;
 
             _playerAnimationFrames = new AnimationDictionary ("/Application/resources/tankFrames.xml", "/Application/resources/tankFrames.png", 1, 2, 128, 128);

@@ -34,7 +34,7 @@ namespace EarthAssault
 		{
 			// Speed is 7 units per frame at a 960-wide background, scaled to the current width,
 			// e.g. BgWidth 480 gives 3.5, rounded away from zero to 4.
-			_speed = (int)Math.Round(GameState.Instance.BgWidth * 7 / 960f, 0, MidpointRounding.AwayFromZero);
+			_speed = (int)System.Math.Round(GameState.Instance.BgWidth * 7 / 960f, 0, MidpointRounding.AwayFromZero);
 			
 			TextureInfo = GameEngine.Instance.TextureInfoPlayerBullet;
 			Quad.S = GameEngine.Instance.TextureInfoPlayerBullet.TextureSizef;

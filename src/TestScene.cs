@@ -58,7 +58,7 @@ namespace EarthAssault
             {
                 _isChangingScene = true;
                 // The fade takes 4 s with a cubic ease-out.
-                Director.Instance.ReplaceScene(new TransitionDirectionalFade(GameEngine.Instance) { Duration = 4.0f, Tween = (X => Base.Math.PowEaseOut(X, 3))});
+                Director.Instance.ReplaceScene(new TransitionDirectionalFade(GameEngine.Instance) { Duration = 4.0f, Tween = (X => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseOut(X, 3))});
             }
 
             base.Update(dt);
