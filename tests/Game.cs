@@ -25,7 +25,10 @@ namespace EarthAssault.Tests
 		// From the start to the main menu: the credits picture fades in and out.
 		public static readonly object[] ToMainMenu = { "1100" };
 		// From the main menu, with no saved game, to wave 1 with the tank and the HUD.
-		public static readonly object[] ToNewGame = { "1100", "1 Cross", "300", "1 Circle", "300", "1 Circle", "300" };
+		public static readonly object[] ToNewGame = { "1100", "1 Cross", "300", "1 Circle", "300", "1 Circle", "245" };
+		// From the main menu, with a saved game, through the load dialog: to the saved wave, or
+		// to UpgradesScene when the save says so.
+		public static readonly object[] ToSavedGame = { "1100", "1 Cross", "1", "1 Cross", "245" };
 
 		static readonly ConcurrentQueue<string> _hits = new ConcurrentQueue<string> ();
 
@@ -65,6 +68,10 @@ namespace EarthAssault.Tests
 				Console.SetOut (oldOut);
 				Console.SetIn (oldIn);
 			}
+			// The end of the input ends the program, and a program that ends finalizes nothing: an
+			// engine built for a wave that was not reached yet is left alone here too.
+			if (GameEngine.Instance != null && GameEngine.Instance.Game_Level == null)
+				GC.SuppressFinalize (GameEngine.Instance);
 			return output.ToString ();
 		}
 
@@ -84,12 +91,70 @@ namespace EarthAssault.Tests
 			return output.Split ('\n').Where (l => l.StartsWith ("scene ")).Select (l => l.Substring (6).Trim ()).ToArray ();
 		}
 
-		/// <summary>The lines of the last "draw" in the output.</summary>
-		public static string[] LastDraw (string output)
+		/// <summary>Each "draw" in the output, as its lines.</summary>
+		public static List<string[]> Draws (string output)
 		{
-			string[] lines = output.Split ('\n').Select (l => l.TrimEnd ('\r')).ToArray ();
-			int start = Array.FindLastIndex (lines, l => !l.StartsWith (" ") && !l.StartsWith ("scene ") && l.Length > 0 && !l.StartsWith ("No Saved"));
-			return lines.Skip (start).TakeWhile (l => l.Length > 0 && !l.StartsWith ("scene ")).ToArray ();
+			var draws = new List<string[]> ();
+			var current = new List<string> ();
+			foreach (string line in output.Split ('\n').Select (l => l.TrimEnd ('\r'))) {
+				if (line.StartsWith (" ") && current.Count > 0)
+					current.Add (line);
+				else {
+					if (current.Count > 0)
+						draws.Add (current.ToArray ());
+					current.Clear ();
+					// A draw starts with the scene itself, at (0,0).
+					if (line.EndsWith (" 0,0") && !line.StartsWith (" "))
+						current.Add (line);
+				}
+			}
+			if (current.Count > 0)
+				draws.Add (current.ToArray ());
+			return draws;
+		}
+
+		public static int Count (string[] draw, string text)
+		{
+			return draw.Count (l => l.Contains (text));
+		}
+
+		/// <summary>Writes a saved game through GameState, as the game saves it after a wave.</summary>
+		public static void Save (int level, int gold = 0, bool goToUpgrades = false, int lives = 3, int addOnsLevel = 0)
+		{
+			var state = GameState.Instance;
+			state.Score = 1000;
+			state.Gold = gold;
+			state.LevelNumber = level;
+			state.BgLevelNumber = 1 + (level - 1) / 5;
+			state.Lives = lives;
+			state.TankAddOn01 = addOnsLevel == 1 || addOnsLevel == 2;
+			state.TankAddOn02 = addOnsLevel >= 2;
+			state.TankAddOn03 = addOnsLevel >= 3;
+			state.TankAddOn04 = addOnsLevel >= 4;
+			state.MaxRegularBullets = 1;
+			state.GunPowerLevel = 1f;
+			state.FiringRateLevel = 0;
+			state.AddOnsLevel = addOnsLevel;
+			state.GoToUpgrades = goToUpgrades;
+			state.SaveGameState ();
+		}
+
+		public static SaveGameData ReadSave ()
+		{
+			using (var stream = File.OpenRead (SaveFile))
+				return (SaveGameData)new System.Xml.Serialization.XmlSerializer (typeof (SaveGameData)).Deserialize (stream);
+		}
+
+		public static GameEngine Engine { get { return GameEngine.Instance; } }
+
+		public static IEnumerable<T> All<T> (Sce.PlayStation.HighLevel.GameEngine2D.Node node)
+		{
+			foreach (var child in node.Children) {
+				if (child is T found)
+					yield return found;
+				foreach (T inner in All<T> (child))
+					yield return inner;
+			}
 		}
 
 		public static void DeleteSave ()
