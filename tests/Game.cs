@@ -25,7 +25,7 @@ namespace EarthAssault.Tests
 		// From the start to the main menu: the credits picture fades in and out.
 		public static readonly object[] ToMainMenu = { "1100" };
 		// From the main menu, with no saved game, to wave 1 with the tank and the HUD.
-		public static readonly object[] ToNewGame = { "1100", "1 Cross", "300", "1 Circle", "300", "1 Circle", "245" };
+		public static readonly object[] ToNewGame = { (Action)DeleteSave, "1100", "1 Cross", "300", "1 Circle", "300", "1 Circle", "245" };
 		// From the main menu, with a saved game, through the load dialog: to the saved wave, or
 		// to UpgradesScene when the save says so.
 		public static readonly object[] ToSavedGame = { "1100", "1 Cross", "1", "1 Cross", "245" };
@@ -67,11 +67,11 @@ namespace EarthAssault.Tests
 			} finally {
 				Console.SetOut (oldOut);
 				Console.SetIn (oldIn);
+				// The end of the input ends the program, and a program that ends finalizes
+				// nothing: an engine built for a wave that was not reached is left alone here too.
+				if (GameEngine.Instance != null && GameEngine.Instance.Game_Level == null)
+					GC.SuppressFinalize (GameEngine.Instance);
 			}
-			// The end of the input ends the program, and a program that ends finalizes nothing: an
-			// engine built for a wave that was not reached yet is left alone here too.
-			if (GameEngine.Instance != null && GameEngine.Instance.Game_Level == null)
-				GC.SuppressFinalize (GameEngine.Instance);
 			return output.ToString ();
 		}
 

@@ -21,7 +21,6 @@ namespace EarthAssault.Tests
 		[Fact]
 		public void NewGameSetsTheDefaultsAndShowsWaveOneWithTheHud ()
 		{
-			Game.DeleteSave ();
 			GameState.Instance.Lives = 1;
 			GameState.Instance.LevelNumber = 7;
 			GameState.Instance.AddOnsLevel = 2;
@@ -120,7 +119,6 @@ namespace EarthAssault.Tests
 		[Fact]
 		public void HitsCostLivesAndTheLastOneEndsTheGame ()
 		{
-			Game.DeleteSave ();
 			int[] lives = new int[3];
 			int icons = 0;
 			Enemy rammer = null;
@@ -159,7 +157,6 @@ namespace EarthAssault.Tests
 		[Fact]
 		public void AClearedWaveIsSavedAndLeadsToTheUpgrades ()
 		{
-			Game.DeleteSave ();
 			string output = Game.Run (Game.ToNewGame, StopEnemyFire, "240", KillAll, "2", "draw", "500");
 
 			string[] draw = Game.Draws (output).Last ();
