@@ -13,9 +13,8 @@ namespace EarthAssault.Tests
 		public void TheMainMenuAClearedWaveAndAGameOverSendTheirHits ()
 		{
 			Game.Run (Game.ToMainMenu);
-			string menu = Game.Hit ("ec=ScreenSize&ea=960x544");
+			string menu = Game.Hit ("cid=" + GameState.Instance.UUID + "&", "ec=ScreenSize&ea=960x544");
 			Assert.NotNull (menu);
-			Assert.Contains ("cid=" + GameState.Instance.UUID + "&", menu);
 			Assert.StartsWith ("GET http://", menu);
 
 			Game.Save (level: 7);

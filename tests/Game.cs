@@ -163,11 +163,11 @@ namespace EarthAssault.Tests
 				File.Delete (SaveFile);
 		}
 
-		/// <summary>Waits up to five seconds for an analytics hit that contains the text.</summary>
-		public static string Hit (string text)
+		/// <summary>Waits up to five seconds for an analytics hit that contains all the texts.</summary>
+		public static string Hit (params string[] texts)
 		{
 			for (int i = 0; i < 100; i++) {
-				string hit = _hits.FirstOrDefault (h => h != null && h.Contains (text));
+				string hit = _hits.FirstOrDefault (h => h != null && texts.All (h.Contains));
 				if (hit != null)
 					return hit;
 				Thread.Sleep (50);

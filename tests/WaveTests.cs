@@ -13,10 +13,7 @@ namespace EarthAssault.Tests
 		static GameEngine Engine { get { return GameEngine.Instance; } }
 
 		// Random enemy fire is stopped where a test counts lives or aims.
-		static void StopEnemyFire ()
-		{
-			Scheduler.Instance.Unschedule (Engine, Engine.SelectEnemiesToShootAtPlayer);
-		}
+		static readonly Action StopEnemyFire = () => Scheduler.Instance.Unschedule (Engine, Engine.SelectEnemiesToShootAtPlayer);
 
 		[Fact]
 		public void NewGameSetsTheDefaultsAndShowsWaveOneWithTheHud ()
@@ -102,6 +99,33 @@ namespace EarthAssault.Tests
 			Assert.Equal (5, speeds.Length);
 			// At three quarters of the wave left, every enemy goes one step faster.
 			Assert.All (speeds, s => Assert.Equal (-2, s));
+		}
+
+		[Fact]
+		public void RingsSpinAroundTheirCentreAndBonusUfosAreSentOneByOne ()
+		{
+			// Wave 5: move type 4, a ring of radius 80 turning one degree a frame around its centre.
+			Game.Save (level: 5);
+			float[] radii = null, turned = null;
+			Func<Enemy, Enemy, float> distance = (a, b) => (float)Math.Sqrt (Math.Pow (a.Position.X - b.Position.X, 2) + Math.Pow (a.Position.Y - b.Position.Y, 2));
+			float[] angles = null;
+			Game.Run (Game.ToSavedGame, StopEnemyFire, (Action)(() => angles = Engine.Enemies.Select (e => e.EnemyAngle).ToArray ()), "60", (Action)(() => {
+				var centre = Engine.Enemies.Single (e => e.IsCenterOfFormation);
+				radii = Engine.Enemies.Where (e => e != centre).Select (e => distance (e, centre)).ToArray ();
+				turned = Engine.Enemies.Select ((e, i) => e.EnemyAngle - angles[i]).Where (a => a != 0).ToArray ();
+			}));
+			Assert.Equal (6, radii.Length);
+			Assert.All (radii, r => Assert.Equal (80f, r, 0));
+			Assert.Equal (6, turned.Length);
+			Assert.All (turned, a => Assert.Equal (60f, a));
+
+			// Wave 9: move type 10, three UFOs waiting off screen and sent in one at a time.
+			Game.Save (level: 9);
+			var waiting = new List<int> ();
+			Action count = () => waiting.Add (Engine.Enemies.OfType<EnemyUFOA> ().Count (u => u.MovementType == 0));
+			Game.Run (Game.ToSavedGame, StopEnemyFire, count, "1", count, "300", count);
+			Assert.Equal (new[] { 2, 2 }, waiting.Take (2));
+			Assert.True (waiting[2] <= 1);
 		}
 
 		[Fact]
@@ -208,7 +232,7 @@ namespace EarthAssault.Tests
 				angle = gun.Angle;
 			}), (Action)(() => Engine.Enemies.Single ().TakeDamage (1000f)), "700", "1 Circle", "300");
 
-			Assert.Equal (aim, angle, 1);
+			Assert.InRange (angle, aim - 0.01f, aim + 0.01f);
 			Assert.False (File.Exists (Game.SaveFile));
 			Assert.Equal (new[] { "GameEngine", "StoryEndScene", "MainMenu" }, Game.Scenes (output).TakeLast (3));
 		}
