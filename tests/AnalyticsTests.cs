@@ -2,13 +2,12 @@ using System;
 using System.Linq;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Xunit;
+using static EarthAssault.Tests.Game;
 
 namespace EarthAssault.Tests
 {
 	public class AnalyticsTests
 	{
-		static GameEngine Engine { get { return GameEngine.Instance; } }
-
 		[Fact]
 		public void TheMainMenuAClearedWaveAndAGameOverSendTheirHits ()
 		{
@@ -18,18 +17,11 @@ namespace EarthAssault.Tests
 			Assert.StartsWith ("GET http://", menu);
 
 			Game.Save (level: 7);
-			Game.Run (Game.ToSavedGame, (Action)(() => {
-				foreach (var enemy in Engine.Enemies.ToList ())
-					enemy.TakeDamage (enemy.Health);
-			}), "2");
+			Game.Run (Game.ToSavedGame, KillAll, "2");
 			Assert.NotNull (Game.Hit ("ec=GameLevel&ea=CompletedLevel7"));
 
 			Game.Save (level: 6, lives: 1);
-			Game.Run (Game.ToSavedGame, (Action)(() => {
-				var bullet = new EnemyBullet { Position = Engine.PlayerOne.Position };
-				Engine.World.AddChild (bullet);
-				Engine.EnemyBullets.Add (bullet);
-			}), "2");
+			Game.Run (Game.ToSavedGame, FireOnTank, "2");
 			Assert.True (Engine.GameOver);
 			Assert.NotNull (Game.Hit ("ec=GameLevel&ea=GameOverAtLevel6"));
 		}

@@ -5,13 +5,12 @@ using System.Linq;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Xunit;
+using static EarthAssault.Tests.Game;
 
 namespace EarthAssault.Tests
 {
 	public class BetweenWavesTests
 	{
-		static GameEngine Engine { get { return GameEngine.Instance; } }
-
 		static int Count (Node node, string texture)
 		{
 			return Game.All<SpriteBase> (node).Count (s => s.Visible && s.TextureInfo != null && s.TextureInfo.Texture.FileName == texture);
@@ -205,10 +204,7 @@ namespace EarthAssault.Tests
 		[Fact]
 		public void StartDoesNothingOnceTheWaveIsWon ()
 		{
-			Game.Run (Game.ToNewGame, (Action)(() => {
-				foreach (var enemy in Engine.Enemies.ToList ())
-					enemy.TakeDamage (enemy.Health);
-			}), "2", "1 Start", "1");
+			Game.Run (Game.ToNewGame, KillAll, "2", "1 Start", "1");
 			Assert.False (GameState.Instance.IsPaused);
 			Assert.False (GameState.Instance.OptionsUI_IsOn);
 		}

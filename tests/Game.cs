@@ -147,6 +147,19 @@ namespace EarthAssault.Tests
 
 		public static GameEngine Engine { get { return GameEngine.Instance; } }
 
+		/// <summary>Every enemy of the wave takes the damage that kills it.</summary>
+		public static readonly Action KillAll = () => {
+			foreach (var enemy in Engine.Enemies.ToList ())
+				enemy.TakeDamage (enemy.Health);
+		};
+
+		/// <summary>An enemy shot appears on the tank.</summary>
+		public static readonly Action FireOnTank = () => {
+			var bullet = new EnemyBullet { Position = Engine.PlayerOne.Position };
+			Engine.World.AddChild (bullet);
+			Engine.EnemyBullets.Add (bullet);
+		};
+
 		public static IEnumerable<T> All<T> (Sce.PlayStation.HighLevel.GameEngine2D.Node node)
 		{
 			foreach (var child in node.Children) {

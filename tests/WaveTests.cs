@@ -5,13 +5,12 @@ using System.Linq;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Xunit;
+using static EarthAssault.Tests.Game;
 
 namespace EarthAssault.Tests
 {
 	public class WaveTests
 	{
-		static GameEngine Engine { get { return GameEngine.Instance; } }
-
 		// Random enemy fire is stopped where a test counts lives or aims.
 		static readonly Action StopEnemyFire = () => Scheduler.Instance.Unschedule (Engine, Engine.SelectEnemiesToShootAtPlayer);
 
@@ -147,12 +146,7 @@ namespace EarthAssault.Tests
 			int icons = 0;
 			Enemy rammer = null;
 			bool saved = false;
-			Action fireOnTank = () => {
-				var bullet = new EnemyBullet { Position = Engine.PlayerOne.Position };
-				Engine.World.AddChild (bullet);
-				Engine.EnemyBullets.Add (bullet);
-			};
-			string output = Game.Run (Game.ToNewGame, StopEnemyFire, fireOnTank, "2", (Action)(() => {
+			string output = Game.Run (Game.ToNewGame, StopEnemyFire, FireOnTank, "2", (Action)(() => {
 				lives[0] = GameState.Instance.Lives;
 				icons = Game.All<SpriteTile> (Engine.Interface).Count (s => s.TextureInfo.Texture.FileName == "liveRed.png");
 				rammer = Engine.Enemies[0];
@@ -161,7 +155,7 @@ namespace EarthAssault.Tests
 				lives[1] = GameState.Instance.Lives;
 				GameState.Instance.SaveGameState ();
 				saved = File.Exists (Game.SaveFile);
-			}), fireOnTank, "2", (Action)(() => lives[2] = GameState.Instance.Lives), "60", "draw", "600");
+			}), FireOnTank, "2", (Action)(() => lives[2] = GameState.Instance.Lives), "60", "draw", "600");
 
 			Assert.Equal (new[] { 2, 1, 0 }, lives);
 			Assert.Equal (2, icons);
@@ -172,11 +166,6 @@ namespace EarthAssault.Tests
 			Assert.False (File.Exists (Game.SaveFile));
 			Assert.Equal ("MainMenu", Game.Scenes (output).Last ());
 		}
-
-		static readonly Action KillAll = () => {
-			foreach (var enemy in Engine.Enemies.ToList ())
-				enemy.TakeDamage (enemy.Health);
-		};
 
 		[Fact]
 		public void AClearedWaveIsSavedAndLeadsToTheUpgrades ()
