@@ -27,13 +27,17 @@ namespace EarthAssault.Tests
 			int[] afterLives = null, afterRefusal = null;
 			int hudLives = 0, addOns = 0, shots = 0;
 			string hudGold = null;
-			Vector4[] colours = null;
-			string output = Game.Run (Game.ToSavedGame, "1 Square", "1", (Action)(() => afterLives = new[] { state.Gold, state.Lives }),
+			Vector4[] affordable = null, colours = null;
+			Func<string[], Vector4[]> priceColours = texts => Game.All<Label> (Director.Instance.CurrentScene).Where (l => texts.Contains (l.Text))
+				.Select (l => l.Color).ToArray ();
+			string output = Game.Run (Game.ToSavedGame, "1 Square", "1", (Action)(() => {
+					afterLives = new[] { state.Gold, state.Lives };
+					affordable = priceColours (new[] { "MAXED", "$1500", "$1000", "$2000" });
+				}),
 				"1 Square", "1", (Action)(() => afterRefusal = new[] { state.Gold, state.Lives }),
 				"1 Down", "1", "1 Square", "1", "1 Down", "1", "1 Square", "1", "1 Down", "1", "1 Square", "1", "1 Square", "1",
 				(Action)(() => {
-					colours = Game.All<Label> (Director.Instance.CurrentScene).Where (l => l.Text == "MAXED" || l.Text == "$2000" || l.Text == "$4000")
-						.Select (l => l.Color).ToArray ();
+					colours = priceColours (new[] { "MAXED", "$2000", "$4000" });
 					hudLives = Count (Engine.Interface, "liveRed.png");
 					hudGold = Game.All<Label> (Engine.Interface).Select (l => l.Text).Single (t => t.Length == 6);
 				}), "draw", "1 Triangle", "260", (Action)(() => addOns = Engine.PlayerOne.TankAddOns.Count),
@@ -43,6 +47,8 @@ namespace EarthAssault.Tests
 			Assert.Equal (afterLives, afterRefusal);
 			Assert.Equal (new object[] { 300, 1.5f, 1, 2, 1, true }, new object[] { state.Gold, state.GunPowerLevel, state.FiringRateLevel,
 				state.MaxRegularBullets, state.AddOnsLevel, state.TankAddOn01 });
+			// Grey at the maximum, green when the gold covers the price, red when it does not.
+			Assert.Equal (new[] { Grey, Green, Green, Green }, affordable);
 			Assert.Equal (new[] { Grey, Red, Red, Red }, colours);
 			string[] draw = Game.Draws (output).Last ();
 			Assert.Contains (draw, l => l.Contains ("Label \"$300\""));
