@@ -882,8 +882,11 @@ namespace EarthAssault
 			actionSequence.Add(moveBackToBegin);
 			actionSequence.Add(new DelayTime(2f));
 			actionSequence.Add(new CallFunc(() => Interface.RemoveChild(spriteWave, true) ));
+			actionSequence.Add(new CallFunc(() => _textureWaveTitle.Dispose() ));
+			actionSequence.Add(new CallFunc(() => _textureInfoWaveTitle.Dispose() ));
 			actionSequence.Add(new CallFunc(() => waveNumberNode.RemoveAllChildren(true) ));
-			// The temporary digit font map is released only after its sprites have been removed.
+			// The temporary wave title texture and digit font map are released only after their
+			// sprites have been removed.
 			actionSequence.Add(new CallFunc(() => digitsFontMap.CleanUpAnimationDictionary() ));
 			actionSequence.Add(new CallFunc(() => digitsFontMap = null ));
 			

@@ -477,6 +477,7 @@ namespace EarthAssault
 		    	// http address built above; any failure lands in the catch.
 		    	HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
 				HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);	
+				response.Close();
 			} 
 			catch (Exception) 
 			{	
@@ -511,6 +512,7 @@ namespace EarthAssault
 			{
 		    	HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
 				HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(ar);	
+				response.Close();
 			} 
 			catch (Exception) 
 			{	

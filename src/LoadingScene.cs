@@ -11,6 +11,7 @@ namespace EarthAssault
     public class LoadingScene : Scene
     {
         Label loadingLabel;
+        Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap _fontMap;
 
         bool _finishLoading;
 
@@ -22,10 +23,10 @@ namespace EarthAssault
             _finishLoading = false;
 
             // font
-            Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap fontMap = new Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap (new Sce.PlayStation.Core.Imaging.Font ("/Application/resources/Adore64.ttf", 20, Sce.PlayStation.Core.Imaging.FontStyle.Regular));
+            _fontMap = new Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap (new Sce.PlayStation.Core.Imaging.Font ("/Application/resources/Adore64.ttf", 20, Sce.PlayStation.Core.Imaging.FontStyle.Regular));
 
             // label
-            loadingLabel = new Label ("Loading...", fontMap);
+            loadingLabel = new Label ("Loading...", _fontMap);
             loadingLabel.Color = Sce.PlayStation.HighLevel.GameEngine2D.Base.Colors.Cyan;
             // Centres the label: half the screen size minus half the text bounds.
             loadingLabel.Position = new Vector2 (GameState.Instance.ScreenWidth/2 - loadingLabel.GetlContentLocalBounds().Max.X/2.0f, GameState.Instance.ScreenHeight/2 - loadingLabel.GetlContentLocalBounds().Max.Y/2.0f);
@@ -48,6 +49,13 @@ namespace EarthAssault
             // game scene is ready.
             LoadStuff ();
             ScheduleUpdate (1);
+        }
+
+        public override void OnExit ()
+        {
+            base.OnExit ();
+            // The font map belongs to no node, so the dispose on exit does not reach it.
+            _fontMap.Dispose ();
         }
 
         public override void Update (float dt)

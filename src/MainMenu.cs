@@ -222,9 +222,10 @@ namespace EarthAssault
 			try
 			{
 				System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)ar.AsyncState;
-				// The response is only ended to finish the request; its content is never read, and
-				// errors are dropped.
+				// The response is only ended to finish the request, then closed; its content is never
+				// read, and errors are dropped.
 				System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.EndGetResponse(ar);
+				response.Close();
 			}
 			catch (Exception e)
 			{

@@ -15,11 +15,13 @@ namespace EarthAssault
 	/// </summary>
 	public class PauseScene : Scene
 	{
+		FontMap _fontMap;
+
 		public PauseScene ()
 		{
 			Camera.SetViewFromViewport ();
-			FontMap fontMap = new FontMap (new Font ("/Application/resources/Adore64.ttf", 20, FontStyle.Regular), 512);
-			Label pauseText = new Label ("This is the Pause Screen!", fontMap);
+			_fontMap = new FontMap (new Font ("/Application/resources/Adore64.ttf", 20, FontStyle.Regular), 512);
+			Label pauseText = new Label ("This is the Pause Screen!", _fontMap);
 			pauseText.Color = Colors.Red;
 			// Centres using the label's content bounds, half its width and height taken from
 			// screen centre.
@@ -27,12 +29,19 @@ namespace EarthAssault
 				GameState.Instance.ScreenHeight / 2 - pauseText.GetlContentLocalBounds().Max.Y / 2);
 			this.AddChild (pauseText);
 			this.ScheduleUpdate(1);
-			// Releases this scene's resources, including the font map, when the scene is left.
+			// Releases this scene's nodes when the scene is left; OnExit releases the font map,
+			// which belongs to no node.
 			RegisterDisposeOnExitRecursive ();
 		}
 		// deconstructor
 		~PauseScene()
 		{
+		}
+
+		public override void OnExit()
+		{
+			base.OnExit();
+			_fontMap.Dispose();
 		}
 
 		public override void Update(float dt)

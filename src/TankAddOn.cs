@@ -121,7 +121,8 @@ namespace EarthAssault
             _texture.Dispose();
             _textureInfo.Dispose();
             
-            GameEngine.Instance.World.RemoveChild(_tankRaySprite, true);
+            if (_tankRaySprite != null)
+                GameEngine.Instance.World.RemoveChild(_tankRaySprite, true);
             _tankRaySprite = null;
         }
 

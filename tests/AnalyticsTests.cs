@@ -16,14 +16,19 @@ namespace EarthAssault.Tests
 			Assert.NotNull (menu);
 			Assert.StartsWith ("GET http://", menu);
 
+			// The game closes the answer to each hit, and with it the connection.
 			Game.Save (level: 7);
 			Game.Run (Game.ToSavedGame, KillAll, "2");
-			Assert.NotNull (Game.Hit ("ec=GameLevel&ea=CompletedLevel7"));
+			string completed = Game.Hit ("ec=GameLevel&ea=CompletedLevel7");
+			Assert.NotNull (completed);
+			Assert.True (Game.Closed (completed));
 
 			Game.Save (level: 6, lives: 1);
 			Game.Run (Game.ToSavedGame, FireOnTank, "2");
 			Assert.True (Engine.GameOver);
-			Assert.NotNull (Game.Hit ("ec=GameLevel&ea=GameOverAtLevel6"));
+			string gameOver = Game.Hit ("ec=GameLevel&ea=GameOverAtLevel6");
+			Assert.NotNull (gameOver);
+			Assert.True (Game.Closed (gameOver));
 		}
 	}
 }

@@ -30,24 +30,42 @@ namespace EarthAssault.Tests
 		// to UpgradesScene when the save says so.
 		public static readonly object[] ToSavedGame = { "1100", "1 Cross", "1", "1 Cross", "245" };
 
-		static readonly ConcurrentQueue<string> _hits = new ConcurrentQueue<string> ();
+		class Received
+		{
+			public string Line;
+			public volatile bool Closed;
+		}
+
+		static readonly ConcurrentQueue<Received> _hits = new ConcurrentQueue<Received> ();
 
 		static Game ()
 		{
 			// A local collector for the analytics hits, reached through http_proxy as in run.sh.
+			// It answers with a small body, as the real one does, then notes when the game closes
+			// the connection, which the game does once it closes the answer.
 			var listener = new TcpListener (IPAddress.Loopback, 0);
 			listener.Start ();
 			Environment.SetEnvironmentVariable ("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
 			new Thread (() => {
 				while (true) {
-					using (var client = listener.AcceptTcpClient ())
-					using (var stream = client.GetStream ()) {
-						var reader = new StreamReader (stream, Encoding.ASCII);
-						_hits.Enqueue (reader.ReadLine ());
-						while (!string.IsNullOrEmpty (reader.ReadLine ())) { }
-						byte[] answer = Encoding.ASCII.GetBytes ("HTTP/1.1 204 No Content\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-						stream.Write (answer, 0, answer.Length);
-					}
+					var client = listener.AcceptTcpClient ();
+					new Thread (() => {
+						var hit = new Received ();
+						try {
+							using (client)
+							using (var stream = client.GetStream ()) {
+								var reader = new StreamReader (stream, Encoding.ASCII);
+								hit.Line = reader.ReadLine ();
+								_hits.Enqueue (hit);
+								while (!string.IsNullOrEmpty (reader.ReadLine ())) { }
+								byte[] answer = Encoding.ASCII.GetBytes ("HTTP/1.1 200 OK\r\nContent-Length: 35\r\nConnection: close\r\n\r\n" + new string ('G', 35));
+								stream.Write (answer, 0, answer.Length);
+								reader.ReadLine ();
+							}
+						} catch (IOException) {
+						}
+						hit.Closed = true;
+					}) { IsBackground = true }.Start ();
 				}
 			}) { IsBackground = true }.Start ();
 		}
@@ -180,12 +198,23 @@ namespace EarthAssault.Tests
 		public static string Hit (params string[] texts)
 		{
 			for (int i = 0; i < 100; i++) {
-				string hit = _hits.FirstOrDefault (h => h != null && texts.All (h.Contains));
+				string hit = _hits.Select (h => h.Line).FirstOrDefault (h => h != null && texts.All (h.Contains));
 				if (hit != null)
 					return hit;
 				Thread.Sleep (50);
 			}
 			return null;
+		}
+
+		/// <summary>Waits up to five seconds for the game to close the connection of this hit.</summary>
+		public static bool Closed (string hit)
+		{
+			for (int i = 0; i < 100; i++) {
+				if (_hits.First (h => h.Line == hit).Closed)
+					return true;
+				Thread.Sleep (50);
+			}
+			return false;
 		}
 
 		class ScriptReader : TextReader
