@@ -220,7 +220,7 @@ namespace EarthAssault
 			else 
 			{
                 //Player Movement
-                if (((int)GameEngine.Instance.PadData.Buttons & (int)SceCtrlButtonMask.LEFT) != 0)
+                if ((GameEngine.Instance.PadData.Buttons & GamePadButtons.Left) != 0)
                 {
                     // The clamp limits match CollisionRectTop's left (-50) and right (+9) offsets,
                     // so the top of the hull stays inside the visible area, shifted by
@@ -236,7 +236,7 @@ namespace EarthAssault
                     Position = new Vector2(newXPosition, Position.Y);
                 }
 
-                if (((int)GameEngine.Instance.PadData.Buttons & (int)SceCtrlButtonMask.RIGHT) != 0)
+                if ((GameEngine.Instance.PadData.Buttons & GamePadButtons.Right) != 0)
                 {
                     float farthestRight = GameState.Instance.BgWidth + GameState.Instance.ScreenOffsetX - 9f * GameState.Instance.BgScale;
                     float farthestLeft = GameState.Instance.ScreenOffsetX + 50f * GameState.Instance.BgScale;
@@ -259,7 +259,7 @@ namespace EarthAssault
                 }
 
                 //Player Action
-                if (((int)GameEngine.Instance.PadData.ButtonsDown & (int)SceCtrlButtonMask.CROSS) != 0)
+                if ((GameEngine.Instance.PadData.ButtonsDown & GamePadButtons.Cross) != 0)
                 {
                     // Shots are capped by the number of regular bullets still alive; when the cap
                     // is reached, a press does nothing, with no flash and no sound.
@@ -344,7 +344,7 @@ namespace EarthAssault
 
             // The three inputs can each advance the frame in one tick, so holding d-pad and stick
             // together can step through frames faster.
-            if (((int)GameEngine.Instance.PadData.Buttons & (int)SceCtrlButtonMask.LEFT) != 0)
+            if ((GameEngine.Instance.PadData.Buttons & GamePadButtons.Left) != 0)
             {
                 TileIndex2D = _playerAnimationFrames.GetFrame (string.Format ("{0}{1:d2}", "tankMove", frameNum)).TileIndex2D;
                 frameNum++;
@@ -354,7 +354,7 @@ namespace EarthAssault
                     frameNum = 1;
             }
 
-            if (((int)GameEngine.Instance.PadData.Buttons & (int)SceCtrlButtonMask.RIGHT) != 0)
+            if ((GameEngine.Instance.PadData.Buttons & GamePadButtons.Right) != 0)
             {
                 TileIndex2D = _playerAnimationFrames.GetFrame (string.Format ("{0}{1:d2}", "tankMove", frameNum)).TileIndex2D;
                 frameNum++;
