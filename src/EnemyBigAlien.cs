@@ -43,7 +43,7 @@ namespace EarthAssault
 			this._points = enemyPointsValue();
 			this._gold = enemyGoldValue();
             // Advances the animation every 0.1 seconds, repeating for the life of the enemy.
-            Scheduler.Instance.Schedule(this, new DSchedulerFunc(BigAlienAnimation), 0.1f, true, 0);
+            Scheduler.Instance.Schedule(this, BigAlienAnimation, 0.1f, true, 0);
 		}
 		
 		~EnemyBigAlien()
@@ -60,7 +60,7 @@ namespace EarthAssault
 			}
             this._frameNum++;
             // Cycles frames 1 and 2 only; frame 3 is never shown.
-            if (!(this._frameNum < 3))
+            if (this._frameNum >= 3)
             {
                 this._frameNum = 1;
             }
@@ -81,13 +81,13 @@ namespace EarthAssault
 				TileIndex2D = GameEngine.Instance.BigAlienFrames.GetFrame(string.Format("{0}{1:d2}", this._alienTypeName, this._frameNum)).TileIndex2D;
 				this._isWhite = false;
 				this._isFlashingWhite = false;
-                Scheduler.Instance.Unschedule(this, new DSchedulerFunc(FlashEnemyWhite));
+                Scheduler.Instance.Unschedule(this, FlashEnemyWhite);
 			}
 		}
 
         public override void Flash()
         {
-            Scheduler.Instance.Schedule(this, new DSchedulerFunc(FlashEnemyWhite), 0.05f, false, 0);
+            Scheduler.Instance.Schedule(this, FlashEnemyWhite, 0.05f, false, 0);
         }
 	}
 }

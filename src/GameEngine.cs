@@ -259,7 +259,7 @@ namespace EarthAssault
 				_redSpriteY1.CenterSprite();
 				_redSpriteY1.Color = new Sce.PlayStation.Core.Vector4(0f, 0f, 0f, 1f);
 				_redSpriteY1.Position = new Vector2(Camera.CalcBounds().Center.X, Camera.CalcBounds().Center.Y + GameState.Instance.BgHeight / 2 + GameState.Instance.ScreenOffsetY / 2);
-				_redSpriteY1.Scale = new Vector2((float)GameState.Instance.ScreenWidth / 2, (float)(GameState.Instance.ScreenOffsetY / 2));
+				_redSpriteY1.Scale = new Vector2((float)GameState.Instance.ScreenWidth / 2, GameState.Instance.ScreenOffsetY / 2);
 				this.Interface.AddChild(_redSpriteY1);
 				
 				var _redSpriteY2 = new SpriteTile(_textureInfoRedSquare);
@@ -267,7 +267,7 @@ namespace EarthAssault
 				_redSpriteY2.CenterSprite();
 				_redSpriteY2.Color = new Sce.PlayStation.Core.Vector4(0f, 0f, 0f, 1f);
 				_redSpriteY2.Position = new Vector2(Camera.CalcBounds().Center.X, Camera.CalcBounds().Center.Y - GameState.Instance.BgHeight / 2 - GameState.Instance.ScreenOffsetY / 2);
-				_redSpriteY2.Scale = new Vector2((float)GameState.Instance.ScreenWidth / 2, (float)(GameState.Instance.ScreenOffsetY / 2));
+				_redSpriteY2.Scale = new Vector2((float)GameState.Instance.ScreenWidth / 2, GameState.Instance.ScreenOffsetY / 2);
 				this.Interface.AddChild(_redSpriteY2);
 			}
 			else if (GameState.Instance.ScreenOffsetX > 0) {
@@ -278,7 +278,7 @@ namespace EarthAssault
 				_redSpriteX1.CenterSprite();
 				_redSpriteX1.Color = new Sce.PlayStation.Core.Vector4(0f, 0f, 0f, 1f);
 				_redSpriteX1.Position = new Vector2(Camera.CalcBounds().Center.X - GameState.Instance.BgWidth / 2 - GameState.Instance.ScreenOffsetX / 2, Camera.CalcBounds().Center.Y);
-				_redSpriteX1.Scale = new Vector2((float)GameState.Instance.ScreenOffsetX / 2, (float)(GameState.Instance.ScreenWidth / 2));
+				_redSpriteX1.Scale = new Vector2((float)GameState.Instance.ScreenOffsetX / 2, GameState.Instance.ScreenWidth / 2);
 				this.Interface.AddChild(_redSpriteX1);
 
 				var _redSpriteX2 = new SpriteTile(_textureInfoRedSquare);
@@ -286,7 +286,7 @@ namespace EarthAssault
 				_redSpriteX2.CenterSprite();
 				_redSpriteX2.Color = new Sce.PlayStation.Core.Vector4(0f, 0f, 0f, 1f);
 				_redSpriteX2.Position = new Vector2(Camera.CalcBounds().Center.X + GameState.Instance.BgWidth / 2 + GameState.Instance.ScreenOffsetX / 2, Camera.CalcBounds().Center.Y);
-				_redSpriteX2.Scale = new Vector2((float)GameState.Instance.ScreenOffsetX / 2, (float)(GameState.Instance.ScreenWidth / 2));
+				_redSpriteX2.Scale = new Vector2((float)GameState.Instance.ScreenOffsetX / 2, GameState.Instance.ScreenWidth / 2);
 				this.Interface.AddChild(_redSpriteX2);
 
 			}
@@ -946,7 +946,7 @@ namespace EarthAssault
 		    float y = faceThis.Y - position.Y;
 		
 		    // find the absolute direction to the target location
-		    float desiredAngle = (float)Sce.PlayStation.Core.FMath.Atan2(y, x);
+		    float desiredAngle = Sce.PlayStation.Core.FMath.Atan2(y, x);
 		
 		    // find the difference between our current rotation and the desired
 		    // rotation, wrapping it as appropriate

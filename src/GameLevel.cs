@@ -469,7 +469,7 @@ namespace EarthAssault
 			((EnemyUFOA)enemy).SetUpUFO();						
 			
 			// set next time it comes
-			Scheduler.Instance.Schedule(GameEngine.Instance, SendBonusUFO, (float)GameEngine.Instance.EARand.Next(1, 4), false, 0);
+			Scheduler.Instance.Schedule(GameEngine.Instance, SendBonusUFO, GameEngine.Instance.EARand.Next(1, 4), false, 0);
 							
 		}
 		

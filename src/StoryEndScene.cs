@@ -21,8 +21,6 @@ namespace EarthAssault
 		TextureInfo _textureInfoBackground;
 		SpriteUV _spriteBackground;
 		
-		static DTween cq;
-		
 		public StoryEndScene()
 		{
 			this.Camera.SetViewFromViewport ();
@@ -62,7 +60,7 @@ namespace EarthAssault
 				// Four-second fade eased with a cubic power curve, so most of the change happens
 				// early and it settles slowly.
 				Director.Instance.ReplaceScene(new TransitionCrossFade(new MainMenu ())
-				            { Duration = 4f, Tween = new DTween( (x) => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseOut(x, 3f) ) } );
+				            { Duration = 4f, Tween = (x) => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseOut(x, 3f) } );
 			}		
 		}
 	}
