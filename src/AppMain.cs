@@ -14,11 +14,9 @@ namespace EarthAssault
 		public static void Main (string[] args)
 		{
 			GraphicsContext graphics = new GraphicsContext();
-			// Values passed straight to Director.Initialize before the screen size can be read
-			// from its GL context.
-			uint ar = 500;
-			uint w = 400;
-			Director.Initialize (ar, w, graphics);
+			// Sprite and draw helper capacities; the screen size can be read from the GL context
+			// only after this.
+			Director.Initialize (500, 400, graphics);
 			GameState.Instance.ScreenWidth = Director.Instance.GL.Context.Screen.Width;
 			GameState.Instance.ScreenHeight = Director.Instance.GL.Context.Screen.Height;
 			

@@ -52,7 +52,7 @@ namespace EarthAssault
             _spriteGoldUI.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
             // For example, with BgScale 2 and no offsets this places the gold panel at (214,
             // 1044).
-            _spriteGoldUI.Position = new Vector2(107 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY); ;
+            _spriteGoldUI.Position = new Vector2(107 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
             _spriteGoldUI.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
             GameEngine.Instance.Interface.AddChild(_spriteGoldUI);
 
@@ -64,7 +64,7 @@ namespace EarthAssault
             _spriteLivesUI.Quad.S = _textureInfoLivesUI.TextureSizef;
             _spriteLivesUI.CenterSprite();
             _spriteLivesUI.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
-            _spriteLivesUI.Position = new Vector2(251 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY); ;
+            _spriteLivesUI.Position = new Vector2(251 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
             GameEngine.Instance.Interface.AddChild(_spriteLivesUI);
 
 
@@ -83,7 +83,7 @@ namespace EarthAssault
             _spriteScoreUI.Quad.S = _textureInfoScoreUI.TextureSizef;
             _spriteScoreUI.CenterSprite();
             _spriteScoreUI.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
-            _spriteScoreUI.Position = new Vector2(853 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY); ;
+            _spriteScoreUI.Position = new Vector2(853 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, 522 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
             // Font height scales 12 pixels per 960 of background width; a 1920-wide background
             // gives 24.
             int fontHeight = (int)System.Math.Round((GameState.Instance.BgWidth * 12) / 960.0f, 0, MidpointRounding.AwayFromZero);
@@ -93,12 +93,8 @@ namespace EarthAssault
             //FONT STYLE
             _fontMap = new FontMap(new Font("/Application/resources/Adore64.ttf", fontHeight, FontStyle.Regular), 512);
 
-            int tempScore = GameState.Instance.Score;
-            int tempGold = GameState.Instance.Gold;
-
-
             //SCORE NUMBER
-            _scoreLabel = new Label(string.Format("{0:d9}",tempScore), _fontMap);
+            _scoreLabel = new Label(string.Format("{0:d9}",GameState.Instance.Score), _fontMap);
             _scoreLabel.Color = new Vector4(0.427f, 0.3568f, 0.02353f, 1f);  //in 255 value = 109 //90 //6
             // Vertically centers the text on its panel using half the label's height, lowered by 2
             // pixels.
@@ -107,7 +103,7 @@ namespace EarthAssault
 
 
             //GOLD NUMBER
-            _goldLabel = new Label(string.Format("{0:d6}",tempGold), _fontMap);
+            _goldLabel = new Label(string.Format("{0:d6}",GameState.Instance.Gold), _fontMap);
             _goldLabel.Color = new Vector4(0.427f, 0.3568f, 0.02353f, 1f);  //109 //90 //6
             _goldLabel.Position = new Vector2(127 * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetX, _spriteGoldUI.Position.Y - _goldLabel.GetlContentLocalBounds().Max.Y / 2 -2);
             GameEngine.Instance.Interface.AddChild(_goldLabel);
