@@ -40,17 +40,17 @@ namespace EarthAssault
                     // enemy type in the list on that level would throw an invalid cast.
                     if (GameState.Instance.LevelNumber == 50)
                     {
-                        EnemyFinalBoss eManager = (EnemyFinalBoss)mAlien;
+                        EnemyFinalBoss finalBoss = (EnemyFinalBoss)mAlien;
                         // The dead check sits inside the enemy loop, so one bullet damages at most
                         // one enemy even when several overlap its position.
                         if (!pBullet.ISDead)
                         {
                             // The boss is hit through two rectangles, and each bullet always deals
                             // a fixed 1.0 damage here instead of the gun power level.
-                            if (eManager.CollisionRectBottom.IsInside(pBullet.Position) || eManager.CollisionRectTop.IsInside(pBullet.Position))
+                            if (finalBoss.CollisionRectBottom.IsInside(pBullet.Position) || finalBoss.CollisionRectTop.IsInside(pBullet.Position))
                             {
                                 pBullet.ISDead = true;
-                                eManager.TakeDamage(1.0f);
+                                finalBoss.TakeDamage(1.0f);
                             }
                         }
                     }

@@ -59,9 +59,9 @@ namespace EarthAssault
         public GameOptions ()
         {
             // font
-            int sizeSprite = 18;
-            Font fontStyle = new Font("/Application/resources/04B_08__.TTF", sizeSprite, FontStyle.Regular);
-            _fontMap = new Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap (fontStyle);
+            int fontSize = 18;
+            Font font = new Font("/Application/resources/04B_08__.TTF", fontSize, FontStyle.Regular);
+            _fontMap = new Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap (font);
 
             _menuState = 0;
 

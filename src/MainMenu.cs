@@ -197,16 +197,16 @@ namespace EarthAssault
 				// page path and a ScreenSize event.
 				string ec = "&t=event&ec=ScreenSize&ea=" + size;
 				
-				string test = "http://www.google-analytics.com/collect?";
-				test = test + "v=1";
-				test = test + "&tid=UA-XXXXXXXX-X";
-				test = test + "&cid=" + uuid;
-				test = test + "&t=pageview";
-				test = test + "&dp=%2FMainMenu";
-				test = test + "&sr=" + size;
-				test = test + ec;
+				string address = "http://www.google-analytics.com/collect?";
+				address = address + "v=1";
+				address = address + "&tid=UA-XXXXXXXX-X";
+				address = address + "&cid=" + uuid;
+				address = address + "&t=pageview";
+				address = address + "&dp=%2FMainMenu";
+				address = address + "&sr=" + size;
+				address = address + ec;
 				
-				System.Net.WebRequest request = System.Net.WebRequest.Create(test);
+				System.Net.WebRequest request = System.Net.WebRequest.Create(address);
 				request.BeginGetResponse(new AsyncCallback(requestCallBackFunc), request);
 			
 			}

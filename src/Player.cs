@@ -302,7 +302,7 @@ namespace EarthAssault
                         {
                             if (GameState.Instance.TankAddOn04)
                             {
-                                addOn04.FireLightingBolt ();
+                                addOn04.FireLightningBolt ();
                             }
                         }
 

@@ -172,7 +172,7 @@ namespace EarthAssault
             _isReadyToShoot = true;
         }
 
-        public void FireLightingBolt()
+        public void FireLightningBolt()
         {
             // Calls while the ray is charging or active are ignored.
             if (_isReadyToShoot)

@@ -790,14 +790,14 @@ namespace EarthAssault
             // One bar is drawn per life, and zero lives draws none.
             for (int i = 0; i < GameState.Instance.Lives; i++)
             {
-                SpriteTile _spriteBlueBarOff = new SpriteTile(_textureInfoBlueBarOn);
-                _spriteBlueBarOff.Quad.S = _textureInfoBlueBarOn.TextureSizef;
-                _spriteBlueBarOff.CenterSprite();
-                _spriteBlueBarOff.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
-                _spriteBlueBarOff.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 346f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
-                AddChild(_spriteBlueBarOff, 2);
+                SpriteTile _spriteBlueBarOn = new SpriteTile(_textureInfoBlueBarOn);
+                _spriteBlueBarOn.Quad.S = _textureInfoBlueBarOn.TextureSizef;
+                _spriteBlueBarOn.CenterSprite();
+                _spriteBlueBarOn.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
+                _spriteBlueBarOn.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 346f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
+                AddChild(_spriteBlueBarOn, 2);
 
-                _livesBlueBarsOn.Add(_spriteBlueBarOff);
+                _livesBlueBarsOn.Add(_spriteBlueBarOn);
 
                 blueBarXPosition = blueBarXPosition + blueBarWidth + blueBarSpacing;
             }
@@ -830,14 +830,14 @@ namespace EarthAssault
             // bars.
             for (float i = 1f; i < GameState.Instance.GunPowerLevel; i += 0.5f)
             {
-                SpriteTile _spriteBlueBarOff = new SpriteTile(_textureInfoBlueBarOn);
-                _spriteBlueBarOff.Quad.S = _textureInfoBlueBarOn.TextureSizef;
-                _spriteBlueBarOff.CenterSprite();
-                _spriteBlueBarOff.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
-                _spriteBlueBarOff.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 297f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
-                AddChild(_spriteBlueBarOff, 2);
+                SpriteTile _spriteBlueBarOn = new SpriteTile(_textureInfoBlueBarOn);
+                _spriteBlueBarOn.Quad.S = _textureInfoBlueBarOn.TextureSizef;
+                _spriteBlueBarOn.CenterSprite();
+                _spriteBlueBarOn.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
+                _spriteBlueBarOn.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 297f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
+                AddChild(_spriteBlueBarOn, 2);
 
-                _gunPowerBlueBarsOn.Add(_spriteBlueBarOff);
+                _gunPowerBlueBarsOn.Add(_spriteBlueBarOn);
 
                 blueBarXPosition = blueBarXPosition + blueBarWidth + blueBarSpacing;
             }
@@ -870,14 +870,14 @@ namespace EarthAssault
             // One bar is drawn per firing-rate level, up to five at the maximum.
             for (int i = 0; i < GameState.Instance.FiringRateLevel; i++)
             {
-                SpriteTile _spriteBlueBarOff = new SpriteTile(_textureInfoBlueBarOn);
-                _spriteBlueBarOff.Quad.S = _textureInfoBlueBarOn.TextureSizef;
-                _spriteBlueBarOff.CenterSprite();
-                _spriteBlueBarOff.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
-                _spriteBlueBarOff.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 249f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
-                AddChild(_spriteBlueBarOff, 2);
+                SpriteTile _spriteBlueBarOn = new SpriteTile(_textureInfoBlueBarOn);
+                _spriteBlueBarOn.Quad.S = _textureInfoBlueBarOn.TextureSizef;
+                _spriteBlueBarOn.CenterSprite();
+                _spriteBlueBarOn.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
+                _spriteBlueBarOn.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 249f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
+                AddChild(_spriteBlueBarOn, 2);
 
-                _firingRateBlueBarsOn.Add(_spriteBlueBarOff);
+                _firingRateBlueBarsOn.Add(_spriteBlueBarOn);
 
                 blueBarXPosition = blueBarXPosition + blueBarWidth + blueBarSpacing;
             }
@@ -910,14 +910,14 @@ namespace EarthAssault
             // One bar is drawn per add-on level, up to four.
             for (int i = 0; i < GameState.Instance.AddOnsLevel; i++)
             {
-                SpriteTile _spriteBlueBarOff = new SpriteTile(_textureInfoBlueBarOn);
-                _spriteBlueBarOff.Quad.S = _textureInfoBlueBarOn.TextureSizef;
-                _spriteBlueBarOff.CenterSprite();
-                _spriteBlueBarOff.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
-                _spriteBlueBarOff.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 200f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
-                AddChild(_spriteBlueBarOff, 2);
+                SpriteTile _spriteBlueBarOn = new SpriteTile(_textureInfoBlueBarOn);
+                _spriteBlueBarOn.Quad.S = _textureInfoBlueBarOn.TextureSizef;
+                _spriteBlueBarOn.CenterSprite();
+                _spriteBlueBarOn.Scale = new Vector2(GameState.Instance.BgScale, GameState.Instance.BgScale);
+                _spriteBlueBarOn.Position = new Vector2(blueBarXPosition + GameState.Instance.ScreenOffsetX, 200f * GameState.Instance.BgScale + GameState.Instance.ScreenOffsetY);
+                AddChild(_spriteBlueBarOn, 2);
 
-                _addOnsBlueBarsOn.Add(_spriteBlueBarOff);
+                _addOnsBlueBarsOn.Add(_spriteBlueBarOn);
 
                 blueBarXPosition = blueBarXPosition + blueBarWidth + blueBarSpacing;
             }

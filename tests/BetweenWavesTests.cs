@@ -169,7 +169,7 @@ namespace EarthAssault.Tests
 			var bossHealth = new List<float> ();
 			foreach (int wave in new[] { 10, 20 }) {
 				Game.Save (level: wave, addOnsLevel: 4);
-				Game.Run (Game.ToSavedGame, "240", (Action)(() => Engine.PlayerOne.TankAddOns.Single (a => a.TankRaySprite != null).FireLightingBolt ()),
+				Game.Run (Game.ToSavedGame, "240", (Action)(() => Engine.PlayerOne.TankAddOns.Single (a => a.TankRaySprite != null).FireLightningBolt ()),
 					RayOnTheEnemy (60), (Action)(() => bossHealth.Add (Engine.Enemies[0].Health)));
 			}
 			Assert.True (bossHealth[0] < 200f);
